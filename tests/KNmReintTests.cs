@@ -14,10 +14,12 @@ namespace KNmReintBD.Tests
         const int Puerto = 47321;
         ServiceHost host = AppServer.AppServer.Abrir(Puerto, "Nomina", "Personal");
         KNmReint kactus = new KNmReint();
+        TextWriter consola = Console.Out;
 
         public void Dispose()
         {
             host.Abort();
+            Console.SetOut(consola);
         }
 
         private void Conectar()
