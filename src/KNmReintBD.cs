@@ -83,6 +83,9 @@ namespace KNmReintBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            // The previous channel is released before it is replaced.
+            if (com != null)
+                ((IClientChannel)(com)).Abort();
             com = new ServiceWrapper<IKNmReintWCF>(valueA, valueB).Channel;
             
         }

@@ -13,7 +13,10 @@ namespace KactusDiscovery
         public ServiceWrapper(string server, string port)
         {
             EndpointAddress address = new EndpointAddress(string.Format("net.tcp://{0}:{1}/{2}", server, port, typeof(T).Name));
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address);
+            Channel = factory.CreateChannel();
+            // La fábrica se libera cuando su canal se cierra o se aborta.
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 }
