@@ -113,7 +113,16 @@ namespace KNmReintBD
                     ((IClientChannel)(com)).Abort();
                     return;
                 }
-                ((ICommunicationObject)(((IClientChannel)(com)))).Close();
+                try
+                {
+                    ((ICommunicationObject)(((IClientChannel)(com)))).Close();
+                }
+                catch (Exception)
+                {
+                    // A Close that fails still releases the channel.
+                    ((IClientChannel)(com)).Abort();
+                    throw;
+                }
             }
         }
         #endregion
