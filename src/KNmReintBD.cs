@@ -70,9 +70,9 @@ namespace KNmReintBD
             // Set_Appserver and ProgramLogin. Before that, a reconnect builds the channel from
             // nulls and logs in with null.
             Set_Appserver(g_valueA,g_valueB);
-            // A return of 1 from login is treated as failure and its error text is raised. Any
-            // other value lets the caller retry its original request on the new channel.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A return of 1 from login, or the 0 with output 0 that ProgramLogin gives when the
+            // channel fails, raises its error text. Otherwise the caller retries its request.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
                
@@ -430,8 +430,8 @@ namespace KNmReintBD
             {
                 // Return data.
                 p_data_out = 0;
-                // The error is returned through the out parameter rather than thrown, so
-                // InicializaServer sees 0 and does not raise it.
+                // The error is returned through the out parameter rather than thrown;
+                // InicializaServer recognizes the output 0 and raises it.
                 p_txtError = cex.Message;
 
                 // Retorno.  
