@@ -85,7 +85,7 @@ namespace KNmReintBD
 
             // The previous channel is released before it is replaced.
             if (com != null)
-                ((IClientChannel)(com)).Abort();
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmReintWCF>(valueA, valueB).Channel;
             
         }
@@ -104,23 +104,23 @@ namespace KNmReintBD
         {
             //por lo menos en mda de batch se demora mucho en deshabilitarse la consola mientras se ejecuta esto
             //lo cual produce el error de HRESULT: 0x800706F4
-            if ((com != null))
+            if (com != null)
             {
                 // Calling Close on a faulted channel throws, so a faulted channel is aborted
                 // instead and the method returns before Close.
-                if ((((IClientChannel)(com)).State == CommunicationState.Faulted))
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)(com)).Abort();
+                    ((IClientChannel)com).Abort();
                     return;
                 }
                 try
                 {
-                    ((ICommunicationObject)(((IClientChannel)(com)))).Close();
+                    ((IClientChannel)com).Close();
                 }
                 catch (Exception)
                 {
                     // A Close that fails still releases the channel.
-                    ((IClientChannel)(com)).Abort();
+                    ((IClientChannel)com).Abort();
                     throw;
                 }
             }
