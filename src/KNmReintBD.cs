@@ -251,7 +251,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
         
@@ -292,7 +292,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -317,7 +317,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -342,7 +342,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -367,7 +367,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -393,7 +393,7 @@ namespace KNmReintBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + e.Message); ;
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
         #endregion
