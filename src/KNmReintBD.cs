@@ -585,9 +585,7 @@ namespace KNmReintBD
             try
             {
                 object[] pDatosIn = (object[])pDataIN;
-                int pReturn = com.GenerarRMT(pDatosIn);
-
-                return pReturn;
+                return com.GenerarRMT(pDatosIn);
             }
             catch (FaultException fex)
             {
@@ -641,8 +639,8 @@ namespace KNmReintBD
 
             try
             {
-                // The retry paths cast pDataIN again and use fresh out arrays, so the first
-                // attempt's partial output is never returned.
+                // The retry paths cast pDataIN again, and the retried call fills pDatosOut anew, so
+                // the first attempt's partial output is never returned.
                 Object[] pDatosIn = (Object[])pDataIN;
                 int valorRetorno = com.EjecutarSQL(pDatosIn, out pDatosOut, out pStError);
 
@@ -661,28 +659,26 @@ namespace KNmReintBD
                 //que se estaba llamando.
                 InicializaServer();
 
-                Object[] pDatosIn2 = (Object[])pDataIN;
-                Object[] pDatosOut2;
+                Object[] pDatosIn = (Object[])pDataIN;
 
-                int valorRetorno2 = com.EjecutarSQL(pDatosIn2, out pDatosOut2, out pStError);
+                int valorRetorno = com.EjecutarSQL(pDatosIn, out pDatosOut, out pStError);
 
-                pDataOUT = pDatosOut2;
+                pDataOUT = pDatosOut;
 
-                return valorRetorno2;
+                return valorRetorno;
             }
             catch (TimeoutException toex)
             {
                 // A timeout also reconnects and retries once here. A second failure propagates
                 // without being wrapped.
                 InicializaServer();
-                Object[] pDatosIn3 = (Object[])pDataIN;
-                Object[] pDatosOut3;
+                Object[] pDatosIn = (Object[])pDataIN;
 
-                int valorRetorno3 = com.EjecutarSQL(pDatosIn3, out pDatosOut3, out pStError);
+                int valorRetorno = com.EjecutarSQL(pDatosIn, out pDatosOut, out pStError);
 
-                pDataOUT = pDatosOut3;
+                pDataOUT = pDatosOut;
 
-                return valorRetorno3;
+                return valorRetorno;
             }
             catch (Exception ex)
             {
