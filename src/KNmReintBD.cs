@@ -149,7 +149,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //En el caso de que se reinicie el disponibilizador el método toma una nueva conección
                 //mediante los datos guardados en el método ProgramLogin y realiza el método
@@ -164,7 +164,7 @@ namespace KNmReintBD
                 else
                     return valoresSalida;
             }
-            catch (TimeoutException toex)
+            catch (TimeoutException)
             {
                 // Unlike most other methods, a timeout here also reconnects and retries instead of
                 // reporting Message.
@@ -227,7 +227,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //En el caso de que se reinicie el disponibilizador el método toma una nueva conección
                 //mediante los datos guardados en el método ProgramLogin y realiza el método
@@ -240,7 +240,7 @@ namespace KNmReintBD
                 Params = "";
                 return valoresSalida;
             }
-            catch (TimeoutException toex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object valoresSalida = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lsttmp, ref OwnerData);
@@ -279,7 +279,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // Only a communication error is retried here. A timeout is reported with the
@@ -306,7 +306,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -331,7 +331,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -356,7 +356,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -652,7 +652,7 @@ namespace KNmReintBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 //En el caso de que se reinicie el disponibilizador el método toma una nueva conección
                 //mediante los datos guardados en el método ProgramLogin y realiza el método
@@ -667,7 +667,7 @@ namespace KNmReintBD
 
                 return valorRetorno;
             }
-            catch (TimeoutException toex)
+            catch (TimeoutException)
             {
                 // A timeout also reconnects and retries once here. A second failure propagates
                 // without being wrapped.
